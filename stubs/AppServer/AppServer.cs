@@ -56,7 +56,7 @@ namespace AppServer
 
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            Receive("ProgramLogin", pDataIN);
+            Receive("ProgramLogin", (object)pDataIN);
             string login = Convert.ToString(pDataIN[0]);
             pDataOUT = string.IsNullOrEmpty(login) ? null : new object[] { login };
             pStError = string.IsNullOrEmpty(login) ? "Usuario no indicado" : "";
@@ -115,7 +115,7 @@ namespace AppServer
 
         public int Generic(object[] pDataIN, out object[] pDataOUT)
         {
-            Receive("Generic", pDataIN);
+            Receive("Generic", (object)pDataIN);
             pDataOUT = pDataIN;
             return pDataIN.Length;
         }
@@ -139,19 +139,19 @@ namespace AppServer
 
         public int GenerarRMT(object[] pDataIN)
         {
-            Receive("GenerarRMT", pDataIN);
+            Receive("GenerarRMT", (object)pDataIN);
             return pDataIN.Length;
         }
 
         public void AsignaEmpresa(object[] pDataIN)
         {
-            Receive("AsignaEmpresa", pDataIN);
+            Receive("AsignaEmpresa", (object)pDataIN);
             company = Convert.ToString(pDataIN[0]);
         }
 
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            Receive("EjecutarSQL", pDataIN);
+            Receive("EjecutarSQL", (object)pDataIN);
             pDataOUT = new object[] { pDataIN[0], user, company };
             pStError = "";
             return 0;
