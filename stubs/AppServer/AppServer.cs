@@ -58,10 +58,14 @@ namespace AppServer
         {
             Receive("ProgramLogin", (object)pDataIN);
             string login = Convert.ToString(pDataIN[0]);
-            pDataOUT = string.IsNullOrEmpty(login) ? null : new object[] { login };
-            pStError = string.IsNullOrEmpty(login) ? "Usuario no indicado" : "";
-            if (pDataOUT == null)
+            if (string.IsNullOrEmpty(login))
+            {
+                pDataOUT = null;
+                pStError = "Usuario no indicado";
                 return 1;
+            }
+            pDataOUT = new object[] { login };
+            pStError = "";
             user = login;
             return 0;
         }
