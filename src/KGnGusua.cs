@@ -87,9 +87,8 @@ namespace KGnGusuaBD
             }
             catch (System.TimeoutException ex)
             {
-                InicializaServer();
-                resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return resultado == null ? DBNull.Value : resultado;
+                // The server may have applied the delta already, so it is not sent again.
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }
             catch (System.Exception ex)
             {
@@ -300,6 +299,8 @@ namespace KGnGusuaBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (this.com != null)
+                (this.com as System.ServiceModel.ICommunicationObject).Abort();
             this.com = (new KactusDiscovery.ServiceWrapper<ServiceReference.IKGnGusuaWCF>(valueA, valueB)).Channel;
 
         }
@@ -538,12 +539,8 @@ namespace KGnGusuaBD
             }
             catch (System.TimeoutException ex)
             {
-                InicializaServer();
-                object[] pData_in = (object[])pDataIN;
-                object[] pData_out;
-                int resultado = com.EjecutarSQL(pData_in, out pData_out, out pStError);
-                pDataOUT = pData_out;
-                return resultado;
+                // The server may have run the statement already, so it is not sent again.
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (System.Exception ex)
             {

@@ -227,11 +227,19 @@ namespace KGnGusuaBD.Tests
             gusua.AS_GetRecords("Clientes", -1, out recsOut, 0, "", ref parametros, ref ownerData);
             Assert.Equal(new[] { "ProgramLogin {\"ana\", \"secreto\"}", "AS_GetRecords \"Clientes\" -1 0 \"\" {\"\"} \"\"" }, Calls().Skip(1));
 
+            // An update that timed out may have run on the server already, so it is reported and
+            // not sent again.
+            RestartServer();
+            int errorCount;
+            COMException ex = Assert.Throws<COMException>(() => gusua.AS_ApplyUpdates("Clientes", "<DATAPACKET/>", -1, out errorCount, ref ownerData));
+            Assert.StartsWith("System.TimeoutException", ex.Message);
+            Login();
             RestartServer();
             string error;
-            Assert.Equal(0, gusua.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
-            Assert.Equal("ana", ((object[])dataOut)[1]);
+            Assert.Throws<COMException>(() => gusua.EjecutarSQL(new object[] { "UPDATE CLIENTES SET NOMBRE = 'Ana'" }, out dataOut, out error));
+            Assert.DoesNotContain(Calls(), call => call.StartsWith("AS_ApplyUpdates") || call.StartsWith("EjecutarSQL"));
 
+            Login();
             RestartServer();
             Assert.Throws<COMException>(() => gusua.AS_Execute("Clientes", "BORRAR", ref parametros, ref ownerData));
         }
