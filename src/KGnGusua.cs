@@ -29,8 +29,8 @@ namespace KGnGusuaBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
         /// <summary>
         /// This user-facing text is appended after the exception type name when a call gives up on
         /// a lost or timed-out session instead of reconnecting.
@@ -49,7 +49,7 @@ namespace KGnGusuaBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(this.g_valueA, this.g_valueB);
+            Set_Appserver(this.g_host, this.g_port);
 
             // The value 1 is the only result treated as a failed login here. Any other value is
             // taken as success.
@@ -297,8 +297,8 @@ namespace KGnGusuaBD
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = valueA;
+            g_port = valueB;
             if (this.com != null)
                 (this.com as System.ServiceModel.ICommunicationObject).Abort();
             this.com = (new KactusDiscovery.ServiceWrapper<ServiceReference.IKGnGusuaWCF>(valueA, valueB)).Channel;
