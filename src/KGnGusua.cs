@@ -105,7 +105,7 @@ namespace KGnGusuaBD
             if (Params is DBNull)
                 Params = "";
             object[] parametros;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 parametros = (object[])Params;
             }
@@ -301,7 +301,7 @@ namespace KGnGusuaBD
             g_port = valueB;
             if (this.com != null)
                 (this.com as System.ServiceModel.ICommunicationObject).Abort();
-            this.com = (new KactusDiscovery.ServiceWrapper<ServiceReference.IKGnGusuaWCF>(valueA, valueB)).Channel;
+            this.com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKGnGusuaWCF>(valueA, valueB).Channel;
 
         }
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
@@ -468,8 +468,7 @@ namespace KGnGusuaBD
             try
             {
                 object[] pData_in = (object[])pDataIN;
-                int resultado = com.GenerarRMT(pData_in);
-                return resultado;
+                return com.GenerarRMT(pData_in);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -562,11 +561,11 @@ namespace KGnGusuaBD
                 // created from a ChannelFactory do.
                 if ((com as System.ServiceModel.IClientChannel).State == System.ServiceModel.CommunicationState.Faulted)
                 {
-                    ((com as System.ServiceModel.ICommunicationObject)).Abort();
+                    (com as System.ServiceModel.ICommunicationObject).Abort();
                 }
                 else
                 {
-                    ((com as System.ServiceModel.ICommunicationObject)).Close();
+                    (com as System.ServiceModel.ICommunicationObject).Close();
                 }
             }
         }
