@@ -77,7 +77,7 @@ namespace KGnGusuaBD
             {
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException ex)
+            catch (System.ServiceModel.CommunicationException)
             {
                 // The retry runs inside the catch. If it fails again, the new exception propagates
                 // unwrapped rather than as a COMException.
@@ -128,7 +128,7 @@ namespace KGnGusuaBD
             {
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException ex)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 resultado = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parametros, ref OwnerData);
@@ -136,7 +136,7 @@ namespace KGnGusuaBD
                 return resultado;
 
             }
-            catch (System.TimeoutException ex)
+            catch (System.TimeoutException)
             {
                 InicializaServer();
                 resultado = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parametros, ref OwnerData);
@@ -174,7 +174,7 @@ namespace KGnGusuaBD
             {
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException ex)
+            catch (System.ServiceModel.CommunicationException)
             {
                 // Only a communication error reconnects and retries here. A timeout is reported to
                 // the caller with the session message instead.
@@ -202,7 +202,7 @@ namespace KGnGusuaBD
             {
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException ex)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetProviderNames();
@@ -226,7 +226,7 @@ namespace KGnGusuaBD
             {
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException ex)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetParams(ProviderName, ref OwnerData);
@@ -250,7 +250,7 @@ namespace KGnGusuaBD
             {
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException ex)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
@@ -525,7 +525,7 @@ namespace KGnGusuaBD
             {
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException ex)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 // The input is cast again here because the variables from the try block are out of
